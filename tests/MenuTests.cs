@@ -6,8 +6,6 @@ namespace LightDuty.Tests;
 
 public class MenuTests : GameTest
 {
-	private bool Shown(string path) => Game.Get<CanvasItem>(path).Visible;
-
 	[Fact]
 	public void MainMenuMakesTheScoreFileAndOpensStageSelectSettingsAndExit()
 	{

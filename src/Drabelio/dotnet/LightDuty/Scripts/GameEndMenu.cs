@@ -53,11 +53,11 @@ public partial class GameEndMenu : CanvasLayer{
 			Success.Visible = true;
 			Star1.Visible = true;
 			Stars = 1;
-		}else if(_LM.Score>0.6666667*_LM.CAmount && _LM.Score <=0.8333333*_LM.CAmount){//Success
+		}else if(_LM.Score>0.6666667*_LM.CAmount && _LM.Score <=0.8333334*_LM.CAmount){//Success
 			Success.Visible = true;
 			Star2.Visible = true;
 			Stars = 2;
-		}else if(_LM.Score>0.8333333*_LM.CAmount && _LM.Score <= _LM.CAmount){//Success
+		}else if(_LM.Score>0.8333334*_LM.CAmount && _LM.Score <= _LM.CAmount){//Success
 			Success.Visible = true;
 			Star3.Visible = true;
 			Stars = 3;
