@@ -216,10 +216,7 @@ namespace Godot
 		public bool Visible { get; set; } = true;
 	}
 
-	public partial class CanvasLayer : Node
-	{
-		public bool Visible { get; set; } = true;
-	}
+	public partial class CanvasLayer : Node { }
 
 	public partial class Node2D : CanvasItem
 	{

@@ -63,7 +63,7 @@ namespace Godot
 
 	public partial class FileAccess : GodotObject
 	{
-		public enum ModeFlags { Read = 1, Write = 2, ReadWrite = 3, WriteRead = 7 }
+		public enum ModeFlags { Read = 1, Write = 2 }
 
 		/// <summary>The folder that user:// stands for; the host sets it.</summary>
 		internal static string UserDir;

@@ -64,8 +64,9 @@ internal static partial class SceneFiles
 	private static Area2D[] Areas(Node parent, string group, params string[] names)
 	{
 		Area2D[] areas = names.Select(name => Add<Area2D>(parent, name)).ToArray();
-		foreach (Area2D area in areas.Where(area => group != null))
-			area.AddToGroup(group);
+		if (group != null)
+			foreach (Area2D area in areas)
+				area.AddToGroup(group);
 		return areas;
 	}
 
