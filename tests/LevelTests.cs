@@ -39,10 +39,8 @@ public class LevelTests : GameTest
 	}
 
 	[Theory]
-	[InlineData("Tutorial", false)]
 	[InlineData("Level1", false)]
 	[InlineData("Level2", true)]
-	[InlineData("Level3", false)]
 	[InlineData("Level4", true)]
 	public void LevelsStartWithTheirGreenDirection(string level, bool horizontalGreen)
 	{

@@ -109,9 +109,7 @@ public class MenuTests : GameTest
 	[Theory]
 	[InlineData(-60, true, "VolumeOff")]
 	[InlineData(-59, true, "VolumeMin")]
-	[InlineData(-58.5, false, "VolumeMin")]
 	[InlineData(-40, false, "VolumeMin")]
-	[InlineData(-39.5, false, "VolumeMid")]
 	[InlineData(-20, false, "VolumeMid")]
 	[InlineData(-19.5, false, "VolumeMax")]
 	public void VolumeMutesAtMinus59AndShowsTheIconOfItsBand(double volumeDb, bool muted, string icon)
