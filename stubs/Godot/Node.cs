@@ -19,7 +19,7 @@ namespace Godot
 		internal SceneTree Tree;
 
 		public StringName Name { get; set; } = "";
-		public string SceneFilePath { get; set; } = "";
+		internal string SceneFilePath = "";
 		public ProcessModeEnum ProcessMode { get; set; }
 
 		public virtual void _Ready() { }
@@ -300,7 +300,7 @@ namespace Godot
 	public partial class AudioStreamPlayer : Node
 	{
 		public float VolumeDb { get; set; }
-		public bool Playing { get; private set; }
+		internal bool Playing;
 		public void Play(float fromPosition = 0f) => Playing = true;
 		public void Stop() => Playing = false;
 	}
