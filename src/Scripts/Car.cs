@@ -60,7 +60,7 @@ public partial class Car : CharacterBody2D
 	{
 		int Light;
 
-		switch((string)area.Name)
+		switch(area.Name)
 			{
 				case "Valot0":
 					Light = 0;
@@ -159,7 +159,7 @@ public partial class Car : CharacterBody2D
 	{
 		if(area.IsInGroup("SpawnPointCar"))
 			{
-			_LM.CantSpawnCar((string)area.Name);
+			_LM.CantSpawnCar(area.Name);
 			}
 	}
 
@@ -167,7 +167,7 @@ public partial class Car : CharacterBody2D
 		{
 		if(area.IsInGroup("SpawnPointCar"))
 		{
-			_LM.CanSpawnCar((string)area.Name);
+			_LM.CanSpawnCar(area.Name);
 		}
 	}
 	public void Wait()

@@ -334,7 +334,7 @@ namespace LightDuty
                     Dir = "Down";
                     break;
             }
-            velocity = Vector2I.Zero;
+            velocity = Vector2.Zero;
         }
         private void Turn(Node area)
         {

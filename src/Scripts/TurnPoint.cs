@@ -9,7 +9,7 @@ public partial class TurnPoint : Area2D
 	public override void _Ready()
 	{
 		rng.Randomize();
-		_rngInt = (int)rng.RandiRange(0, 10);
+		_rngInt = rng.RandiRange(0, 10);
     }
 
 	public override void _Process(double delta)

@@ -11,17 +11,12 @@ namespace Godot
 {
 	public record struct Vector2(float X, float Y)
 	{
+		public static Vector2 Zero => new(0, 0);
 		public static Vector2 operator +(Vector2 left, Vector2 right) => new(left.X + right.X, left.Y + right.Y);
 		public static Vector2 operator -(Vector2 left, Vector2 right) => new(left.X - right.X, left.Y - right.Y);
 		public static Vector2 operator *(Vector2 vec, float scale) => new(vec.X * scale, vec.Y * scale);
 		public bool IsEqualApprox(Vector2 to) => Mathf.IsEqualApprox(X, to.X) && Mathf.IsEqualApprox(Y, to.Y);
 		public override string ToString() => $"({X}, {Y})";
-	}
-
-	public record struct Vector2I(int X, int Y)
-	{
-		public static Vector2I Zero => new(0, 0);
-		public static implicit operator Vector2(Vector2I value) => new(value.X, value.Y);
 	}
 
 	public static class Mathf

@@ -44,7 +44,7 @@ namespace LightDuty
             Exit.Pressed += Back;
 
             float currentDb = AudioServer.GetBusVolumeDb(AudioServer.GetBusIndex(BusName));
-            VolumeSlider.Value = Mathf.Clamp((double)currentDb, VolumeSlider.MinValue, VolumeSlider.MaxValue);
+            VolumeSlider.Value = Mathf.Clamp(currentDb, VolumeSlider.MinValue, VolumeSlider.MaxValue);
             LoadSettingsFromFile();
             VolumeSlider.ValueChanged += OnVolumeSliderChanged;
         }
