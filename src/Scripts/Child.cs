@@ -97,8 +97,7 @@ namespace LightDuty
         {
             int Light = 0;
             int Lane = 0;
-            string pattern = @"(\d+)$";
-            Match match = Regex.Match(Name, pattern);
+            Match match = Regex.Match(Name, @"(\d+)$");
 
             if (match.Success)
             {
@@ -146,8 +145,7 @@ namespace LightDuty
         public void Die(Node area)
         {
             int Lane = 0;
-            string pattern = @"(\d+)$";
-            Match match = Regex.Match(Name, pattern);
+            Match match = Regex.Match(Name, @"(\d+)$");
             if (match.Success)
             {
                 Lane = int.Parse(match.Value);
@@ -175,8 +173,7 @@ namespace LightDuty
         public void Score(Area2D border)
         {
             int Lane = 0;
-            string pattern = @"(\d+)$";
-            Match match = Regex.Match(Name, pattern);
+            Match match = Regex.Match(Name, @"(\d+)$");
             if (match.Success)
             {
                 Lane = int.Parse(match.Value);

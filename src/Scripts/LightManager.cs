@@ -98,12 +98,10 @@ public partial class LightManager : Node2D
 		CarTimer = GetNode<Timer>("CarTimer");
 		CarTimer.Timeout += OnCarTimerTimeout;
 		_mainMenuSceneTree = GetTree();
-		var _pauseNode = GetNode<Node>("Pause Menu");
-		_pauseMenu = _pauseNode.GetNode<Control>("PauseMenu");
+		_pauseMenu = GetNode<Node>("Pause Menu").GetNode<Control>("PauseMenu");
 		_pauseMenu.Visible = false;
 
-		var _endNode = GetNode<Node>("Game End Menu");
-		_EndMenu = _endNode.GetNode<Control>("EndMenu");
+		_EndMenu = GetNode<Node>("Game End Menu").GetNode<Control>("EndMenu");
 		_EndMenu.Visible = false;
 		Pause.Connect(Button.SignalName.Pressed, new Callable(this, "OnPausePressed"));
 		for (int i = 0; i < LAmount; i++)
@@ -266,8 +264,7 @@ public partial class LightManager : Node2D
 		var EndMenu = GetNode<GameEndMenu>("Game End Menu");
 		EndMenu.GameEndVisual();
 		Stars = EndMenu.Stars;
-		var AddPoints = new Scores();
-		AddPoints.AddScore(Stage, Score, Stars);
+		new Scores().AddScore(Stage, Score, Stars);
 		
 	}
 	public void LightCooldown(int Light)

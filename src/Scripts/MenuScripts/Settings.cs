@@ -112,8 +112,7 @@ namespace LightDuty
                 return;
 
             using var file = FileAccess.Open(SavePath, FileAccess.ModeFlags.Read);
-            string content = file.GetAsText();
-            var parsed = Json.ParseString(content);
+            var parsed = Json.ParseString(file.GetAsText());
             if (parsed.VariantType != Variant.Type.Dictionary)
             {
                 GD.PrintErr("Failed to parse settings JSON.");
