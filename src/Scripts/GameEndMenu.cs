@@ -27,12 +27,12 @@ public partial class GameEndMenu : CanvasLayer{
 	
 	
 	public int Stars = 0;
-	private SceneTree _mainMenuSceneTree = null;
+	private SceneTree _sceneTree = null;
 	private LightManager _LM = new LightManager();
 	public override void _Ready(){
 		_LM = GetNode<LightManager>("/root/Node2D");
-		_mainMenuSceneTree = GetTree();
-		_mainMenuSceneTree.Paused = true;
+		_sceneTree = GetTree();
+		_sceneTree.Paused = true;
 		Success.Visible = false;
 		Failure.Visible = false;
 		Star0.Visible = false;
@@ -67,11 +67,11 @@ public partial class GameEndMenu : CanvasLayer{
 	}
 	private void OnEndResetPressed(){
 		GD.Print("blyat");
-		_mainMenuSceneTree.ChangeSceneToFile("res://Scenes/"+SceneName+".tscn");
-		_mainMenuSceneTree.Paused = false;
+		_sceneTree.ChangeSceneToFile("res://Scenes/"+SceneName+".tscn");
+		_sceneTree.Paused = false;
 	}
 	private void OnEndQuitPressed(){
-		_mainMenuSceneTree.ChangeSceneToFile("res://Scenes/StageSelect.tscn");
-		_mainMenuSceneTree.Paused = false;
+		_sceneTree.ChangeSceneToFile("res://Scenes/StageSelect.tscn");
+		_sceneTree.Paused = false;
 	}
 }

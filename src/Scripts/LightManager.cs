@@ -57,7 +57,7 @@ public partial class LightManager : Node2D
 	private int _childGone = 0;
 	private string filePath = "res//SavedPoints.csv";
 	[Export] private Button Pause = null;
-	private SceneTree _mainMenuSceneTree = null;
+	private SceneTree _sceneTree = null;
 	private Control _pauseMenu = null;
 	private Timer ChildTimer;
 	private Timer CarTimer;
@@ -97,7 +97,7 @@ public partial class LightManager : Node2D
 		ChildTimer.Timeout += OnTimerTimeout;
 		CarTimer = GetNode<Timer>("CarTimer");
 		CarTimer.Timeout += OnCarTimerTimeout;
-		_mainMenuSceneTree = GetTree();
+		_sceneTree = GetTree();
 		_pauseMenu = GetNode<Node>("Pause Menu").GetNode<Control>("PauseMenu");
 		_pauseMenu.Visible = false;
 
@@ -138,7 +138,7 @@ public partial class LightManager : Node2D
 	private void OnPausePressed()
 	{
 		_pauseMenu.Visible = !_pauseMenu.Visible;
-		_mainMenuSceneTree.Paused = true;
+		_sceneTree.Paused = true;
 	}
 	public void TL0(Node viewport, InputEvent @event, int shapeIdx)
 	{
@@ -260,7 +260,7 @@ public partial class LightManager : Node2D
 		GD.Print("peli loppu");
 		Pause.Visible = false;
 		_EndMenu.Visible = !_EndMenu.Visible;
-		_mainMenuSceneTree.Paused = true;
+		_sceneTree.Paused = true;
 		var EndMenu = GetNode<GameEndMenu>("Game End Menu");
 		EndMenu.GameEndVisual();
 		Stars = EndMenu.Stars;

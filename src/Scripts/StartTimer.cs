@@ -8,13 +8,13 @@ public partial class StartTimer : CanvasLayer
     private Timer _timer = null;
     [Export]
     private Button Pause = null;
-    private SceneTree _mainMenuSceneTree = null;
+    private SceneTree _sceneTree = null;
     private int _time = 3;
 
     public override void _Ready()
     {
-        _mainMenuSceneTree = GetTree();
-        _mainMenuSceneTree.Paused = true;
+        _sceneTree = GetTree();
+        _sceneTree.Paused = true;
         Pause.Visible= false;
         _countDown = GetNode<Label>("CountDown");
         _timer = GetNode<Timer>("StartTimer");
@@ -31,7 +31,7 @@ public partial class StartTimer : CanvasLayer
         if (_time == 0) {
             _countDown.Visible = false;
             Pause.Visible = true;
-            _mainMenuSceneTree.Paused = false;
+            _sceneTree.Paused = false;
         }
     }
 }

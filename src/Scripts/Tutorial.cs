@@ -7,12 +7,12 @@ public partial class Tutorial : CanvasLayer
 	[Export] private Button Continue = null;
 	[Export] private Control Hint = null;
 
-	private SceneTree _mainMenuSceneTree = null;
+	private SceneTree _sceneTree = null;
 	private LightManager _LM = null;
 
 	public override void _Ready()
 	{
-		_mainMenuSceneTree = GetTree();
+		_sceneTree = GetTree();
 		_LM = GetNode<LightManager>("/root/Node2D");
 		ProcessMode = ProcessModeEnum.Always;
 		Hint.Visible = false;
@@ -22,13 +22,13 @@ public partial class Tutorial : CanvasLayer
 	public void Pause()
 	{
 		Hint.Visible = true;
-		_mainMenuSceneTree.Paused = true;
+		_sceneTree.Paused = true;
 	}
 
 	private void OnContinuePressed()
 	{
 		Hint.Visible = false;
-		_mainMenuSceneTree.Paused = false;
+		_sceneTree.Paused = false;
 		_LM.MakeAKid();
 	}
 }

@@ -9,13 +9,13 @@ namespace LightDuty
         [Export] private Button Exit = null;
 
         private Scores _S = new Scores();
-        private SceneTree _mainMenuSceneTree = null;
+        private SceneTree _sceneTree = null;
 
         public override void _Ready()
         {
-            _mainMenuSceneTree = GetTree();
+            _sceneTree = GetTree();
 
-            if (_mainMenuSceneTree == null)
+            if (_sceneTree == null)
             {
                 GD.PrintErr("SceneTree not found");
             }
@@ -29,17 +29,17 @@ namespace LightDuty
 
         private void OnStageSelectPressed()
         {
-            _mainMenuSceneTree.ChangeSceneToFile("res://Scenes/StageSelect.tscn");
+            _sceneTree.ChangeSceneToFile("res://Scenes/StageSelect.tscn");
         }
 
         private void OnExitPressed()
         {
-            _mainMenuSceneTree.Quit();
+            _sceneTree.Quit();
         }
 
         private void OnOptionsPressed()
         {
-            _mainMenuSceneTree.ChangeSceneToFile("res://Scenes/Settings.tscn");
+            _sceneTree.ChangeSceneToFile("res://Scenes/Settings.tscn");
         }
     }
 }

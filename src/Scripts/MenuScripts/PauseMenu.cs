@@ -11,11 +11,11 @@ public partial class PauseMenu : CanvasLayer
 	[Export] private string SceneName = null;
 	
 	private Control _pauseMenu = null;
-	private SceneTree _mainMenuSceneTree = null;
+	private SceneTree _sceneTree = null;
 	
 	public override void _Ready()
 	{
-		_mainMenuSceneTree = GetTree();
+		_sceneTree = GetTree();
 		_pauseMenu = GetNode<Control>("PauseMenu");
 		
 		Continue.Connect(Button.SignalName.Pressed, Callable.From(OnContinuePressed));
@@ -27,24 +27,24 @@ public partial class PauseMenu : CanvasLayer
 	private void OnContinuePressed()
 	{
 		_pauseMenu.Visible = !_pauseMenu.Visible;
-		_mainMenuSceneTree.Paused = false;
+		_sceneTree.Paused = false;
 	}
 	
 	private void OnResetPressed()
 	{
-		_mainMenuSceneTree.ChangeSceneToFile("res://Scenes/" + SceneName + ".tscn");
-		_mainMenuSceneTree.Paused = false;
+		_sceneTree.ChangeSceneToFile("res://Scenes/" + SceneName + ".tscn");
+		_sceneTree.Paused = false;
 	}
 	
 	private void OnOptionsPressed()
 	{
-		_mainMenuSceneTree.ChangeSceneToFile("res://Scenes/Settings.tscn");
-		_mainMenuSceneTree.Paused = false;
+		_sceneTree.ChangeSceneToFile("res://Scenes/Settings.tscn");
+		_sceneTree.Paused = false;
 	}
 	
 	private void OnQuitPressed()
 	{
-		_mainMenuSceneTree.ChangeSceneToFile("res://Scenes/StageSelect.tscn");
-		_mainMenuSceneTree.Paused = false;
+		_sceneTree.ChangeSceneToFile("res://Scenes/StageSelect.tscn");
+		_sceneTree.Paused = false;
 	}
 }

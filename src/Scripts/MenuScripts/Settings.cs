@@ -20,13 +20,13 @@ namespace LightDuty
         private const string BusName = "Master";
         private const string SavePath = "user://audio_settings.json";
 
-        private SceneTree _mainMenuSceneTree = null;
+        private SceneTree _sceneTree = null;
 
         public override void _Ready()
         {
-            _mainMenuSceneTree = GetTree();
+            _sceneTree = GetTree();
 
-            if (_mainMenuSceneTree == null)
+            if (_sceneTree == null)
             {
                 GD.PrintErr("SceneTree not found");
             }
@@ -67,7 +67,7 @@ namespace LightDuty
 
         private void Back()
         {
-            _mainMenuSceneTree.ChangeSceneToFile("res://Scenes/MainMenu.tscn");
+            _sceneTree.ChangeSceneToFile("res://Scenes/MainMenu.tscn");
         }
 
         private void OnVolumeSliderChanged(double value)

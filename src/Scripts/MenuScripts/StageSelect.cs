@@ -16,7 +16,7 @@ public partial class StageSelect : Node
 	private Button Button3 =null;
 	private Button Button4 =null;
 	private Scores _S = new Scores();
-	private SceneTree _mainMenuSceneTree = null;
+	private SceneTree _sceneTree = null;
 
 	private TextureRect SelectedStage0Star0;
 	private TextureRect SelectedStage0Star1;
@@ -76,7 +76,7 @@ public partial class StageSelect : Node
 	// Called when the node enters the scene tree for the first time.
 	public override void _Ready()
 	{
-		_mainMenuSceneTree = GetTree();
+		_sceneTree = GetTree();
 		
 		_S.LoadScore();
 		
@@ -299,27 +299,27 @@ public partial class StageSelect : Node
 
 	//Funciones de Señales
 	private void OnBackPressed(){
-		_mainMenuSceneTree.ChangeSceneToFile("res://Scenes/MainMenu.tscn");
+		_sceneTree.ChangeSceneToFile("res://Scenes/MainMenu.tscn");
 	}
 	
 	private void OnStage0Pressed(){
-		_mainMenuSceneTree.ChangeSceneToFile("res://Scenes/Tutorial.tscn");
+		_sceneTree.ChangeSceneToFile("res://Scenes/Tutorial.tscn");
 	}
 	
 	private void OnStage1Pressed(){
-		_mainMenuSceneTree.ChangeSceneToFile("res://Scenes/Level1.tscn");
+		_sceneTree.ChangeSceneToFile("res://Scenes/Level1.tscn");
 	}
 	
 	private void OnStage2Pressed(){
-		_mainMenuSceneTree.ChangeSceneToFile("res://Scenes/Level2.tscn");
+		_sceneTree.ChangeSceneToFile("res://Scenes/Level2.tscn");
 	}
 	
 	private void OnStage3Pressed(){
-		_mainMenuSceneTree.ChangeSceneToFile("res://Scenes/Level3.tscn");
+		_sceneTree.ChangeSceneToFile("res://Scenes/Level3.tscn");
 	}
 	
 	private void OnStage4Pressed(){
-		_mainMenuSceneTree.ChangeSceneToFile("res://Scenes/Level4.tscn");
+		_sceneTree.ChangeSceneToFile("res://Scenes/Level4.tscn");
 	}
 	
 }
